@@ -144,10 +144,13 @@ namespace UnityEngine
 
         // Two boxes touch where their bounds overlap on both axes.
         internal bool Touches(Collider2D other)
-            => Overlap(other, c => c.x) && Overlap(other, c => c.y);
+        {
+            List<Vector3> a = Corners().ToList(), b = other.Corners().ToList();
+            return Overlap(a, b, c => c.x) && Overlap(a, b, c => c.y);
+        }
 
-        bool Overlap(Collider2D other, Func<Vector3, float> axis)
-            => Corners().Min(axis) < other.Corners().Max(axis) && other.Corners().Min(axis) < Corners().Max(axis);
+        static bool Overlap(List<Vector3> a, List<Vector3> b, Func<Vector3, float> axis)
+            => a.Min(axis) < b.Max(axis) && b.Min(axis) < a.Max(axis);
     }
 
     public class WaitForFixedUpdate { }
@@ -177,7 +180,7 @@ namespace UnityEngine
     // frame of 0.02 s, which is also one physics step.
     public static class Engine
     {
-        public const float deltaTime = 0.02f;
+        const float deltaTime = 0.02f;
         internal static readonly List<GameObject> scene = new();
         internal static int buttonDown = -1;
         static readonly List<(IEnumerator routine, double due)> routines = new();
