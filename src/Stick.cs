@@ -56,16 +56,16 @@ public class Stick : MonoBehaviour
 
         while (true)
         {
-            Vector3 vAcgles = transform.rotation.eulerAngles;
-            vAcgles.z -= 5.5f;
+            Vector3 vAngles = transform.rotation.eulerAngles;
+            vAngles.z -= 5.5f;
 
-            transform.rotation = Quaternion.Euler(vAcgles);
+            transform.rotation = Quaternion.Euler(vAngles);
 
-            vAcgles = transform.rotation.eulerAngles;
+            vAngles = transform.rotation.eulerAngles;
 
             // Keeps turning from 270 to 180, which takes another 17 steps, then snaps to exactly
             // 180.
-            if (vAcgles.z < 180f)
+            if (vAngles.z < 180f)
             {
                 transform.rotation = Quaternion.Euler(new Vector3(0, 0, 180));
                 break;
@@ -128,16 +128,16 @@ public class Stick : MonoBehaviour
         yield return new WaitForSeconds(0.3f);
         while (true)
         {
-            Vector3 vAcgles = transform.rotation.eulerAngles;
-            vAcgles.z -= 5.5f;
+            Vector3 vAngles = transform.rotation.eulerAngles;
+            vAngles.z -= 5.5f;
 
-            transform.rotation = Quaternion.Euler(vAcgles);
+            transform.rotation = Quaternion.Euler(vAngles);
 
             // Re-reading normalises the angle to 0..360, so a first step from 0 reads 354.5 and
             // the test below works. Passing 270 takes 17 steps.
-            vAcgles = transform.rotation.eulerAngles;
+            vAngles = transform.rotation.eulerAngles;
 
-            if (vAcgles.z < 270)
+            if (vAngles.z < 270)
             {
                 transform.rotation = Quaternion.Euler(new Vector3(0, 0, 270));
                 break;
